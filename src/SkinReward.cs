@@ -1,0 +1,8 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class SkinReward {
+	public int time;
+	public int id;
+}
