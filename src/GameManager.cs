@@ -365,6 +365,8 @@ public class GameManager : MonoBehaviour
             {
                 var obj = enemiesPool.pooledObject().GetComponent<Enemy>();
                 obj.reset();
+                obj.triggerEnter = triggerEnter;
+                obj.triggerExit = triggerExit;
                 obj.transform.position = bounds.center;
                 obj.transform.parent = containerObjects.transform;
                 enemies.Add(obj);

@@ -1,0 +1,96 @@
+using System;
+using System.Globalization;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+/// <summary>
+/// Starts the game and turns typed commands into button presses, touches and frames, printing
+/// after each what the player would see.
+/// </summary>
+public static class Play
+{
+    static readonly Vector2 centre = new Vector2(540, 960);
+
+    public static void Main()
+    {
+        start();
+        Console.WriteLine(status());
+        string line;
+        while ((line = Console.ReadLine()) != null)
+        {
+            if (line.Trim().Length == 0) continue;
+            Console.WriteLine(run(line) ?? status());
+        }
+    }
+
+    public static void start()
+    {
+        Scenes.setup();
+        SceneManager.LoadScene("Game");
+        Host.frame();
+    }
+
+    /// <summary>Runs one command; returns an error line, or null when it ran.</summary>
+    public static string run(string line)
+    {
+        var words = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        switch (words[0])
+        {
+            case "click":
+                var button = SceneManager.GetActiveScene().GetRootGameObjects()
+                    .SelectMany(o => o.GetComponentsInChildren<Button>())
+                    .FirstOrDefault(b => b.name == words[1] && b.enabled);
+                if (button == null) return "no button " + words[1] + " on view";
+                return press(button);
+            case "cell":
+                var cells = Scenes.skins == null ? new SkinCell[0] : Scenes.skins.collectionView.GetComponentsInChildren<SkinCell>();
+                int index = int.Parse(words[1]) - 1;
+                if (index < 0 || index >= cells.Length || !cells[index].gameObject.activeInHierarchy) return "no cell " + words[1] + " on view";
+                return press(cells[index].GetComponent<Button>());
+            case "swipe":
+                var end = new Vector2(centre.x + float.Parse(words[1], CultureInfo.InvariantCulture), centre.y + float.Parse(words[2], CultureInfo.InvariantCulture));
+                Host.touch(TouchPhase.Began, centre);
+                Host.frame();
+                Host.touch(TouchPhase.Ended, end);
+                Host.frame();
+                return null;
+            case "wait":
+                wait(float.Parse(words[1], CultureInfo.InvariantCulture));
+                return null;
+        }
+        return "commands: click NAME, cell N, swipe DX DY, wait SECONDS";
+    }
+
+    static string press(Button button)
+    {
+        button.onClick.Invoke();
+        Host.frame();
+        return null;
+    }
+
+    public static void wait(float seconds)
+    {
+        for (int i = 0; i < Math.Round(seconds * 60); i++) Host.frame();
+    }
+
+    public static string status()
+    {
+        var menu = Scenes.menu;
+        var game = menu.gameManager;
+        var views = new[] {
+            ("menu", menu.menuPanel.activeInHierarchy), ("game", menu.gamePanel.activeInHierarchy),
+            ("settings", menu.settingsAnimator.GetBool("showSettings")), ("tutorial", menu.tutorialAnimator.GetBool("showSettings")),
+            ("video offer", menu.videoRewardView.gameObject.activeInHierarchy), ("new skin", menu.newSkinView.activeInHierarchy)
+        }.Where(v => v.Item2).Select(v => v.Item1);
+        var texts = SceneManager.GetActiveScene().GetRootGameObjects()
+            .SelectMany(o => o.GetComponentsInChildren<Text>())
+            .Select(t => t.name + "=\"" + t.text + "\"");
+        var live = game.containerObjects.GetComponentsInChildren<ActivatedObjectInsideMask>();
+        return string.Format(CultureInfo.InvariantCulture, "[{0}] views: {1} | {2} | ball {3} light {4:F2} | fruit {5} enemies {6} walls {7}",
+            SceneManager.GetActiveScene().name, string.Join(", ", views), string.Join(" ", texts),
+            game.player.transform.position, game.mask.transform.localScale.x,
+            live.Count(o => o.name.StartsWith("Fruit")), live.Count(o => o is Enemy), live.Count(o => o.name.StartsWith("Wall")));
+    }
+}
