@@ -10,6 +10,11 @@ using Xunit;
 /// <summary>Starts the game as a new process would, through the example's own builders and commands.</summary>
 static class World
 {
+    static World()
+    {
+        Environment.SetEnvironmentVariable("LANG", "en_US.UTF-8");
+    }
+
     /// <summary>A new start with empty saved prefs; prefs, when given, are saved before the start.</summary>
     public static void start(Action prefs = null)
     {
