@@ -88,9 +88,9 @@ public static class Play
             .SelectMany(o => o.GetComponentsInChildren<Text>())
             .Select(t => t.name + "=\"" + t.text + "\"");
         var live = game.containerObjects.GetComponentsInChildren<ActivatedObjectInsideMask>();
-        return string.Format(CultureInfo.InvariantCulture, "[{0}] views: {1} | {2} | ball {3} light {4:F2} | fruit {5} enemies {6} walls {7}",
+        return string.Format(CultureInfo.InvariantCulture, "[{0}] views: {1} | {2} | ball {3} {4} light {5:F2} | fruit {6} enemies {7} walls {8}",
             SceneManager.GetActiveScene().name, string.Join(", ", views), string.Join(" ", texts),
-            game.player.transform.position, game.mask.transform.localScale.x,
+            game.player.GetComponent<SpriteRenderer>().sprite.name, game.player.transform.position, game.mask.transform.localScale.x,
             live.Count(o => o.name.StartsWith("Fruit")), live.Count(o => o is Enemy), live.Count(o => o.name.StartsWith("Wall")));
     }
 }

@@ -49,7 +49,6 @@ namespace UnityEngine
         internal bool active = true;
 
         public Transform transform { get; }
-        public GameObject gameObject { get { return this; } }
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, Engine.sceneForNew()) { }
