@@ -92,7 +92,7 @@ public static class Scenes
         return result;
     }
 
-    static GameObject camera()
+    static GameObject cameraAndEventSystem()
     {
         var result = new GameObject("Main Camera");
         result.AddComponent<Camera>().orthographicSize = 5;
@@ -103,7 +103,7 @@ public static class Scenes
 
     static void buildGame()
     {
-        var cameraObject = camera();
+        var cameraObject = cameraAndEventSystem();
         var background = new GameObject("Background");
         background.AddComponent<SpriteRenderer>().sprite = Host.sprite("Background", 1, 1);
         var shadow = new GameObject("Shadow");
@@ -185,7 +185,7 @@ public static class Scenes
 
     static void buildSkins()
     {
-        camera();
+        cameraAndEventSystem();
         skins = new GameObject("SkinsManager").AddComponent<SkinsManager>();
         var canvas = new GameObject("Canvas");
         skins.moneyTitle = text("Money", canvas);

@@ -148,10 +148,7 @@ public class JobTests
     {
         World.start();
         World.play();
-        World.holdStill();
-        Play.wait(6);
-        World.light.localScale = new Vector3(0.5f, 0.5f);
-        var printed = World.output(() => Play.wait(1.1f));
+        var printed = World.output(() => World.loseAfter(6));
         Assert.Contains("analytics loseGame: time=6", printed);
         Assert.Contains("isNewResult=True", printed);
         Assert.Equal(6, User.bestResult);
@@ -167,27 +164,22 @@ public class JobTests
     public void theContinueVideoRegrowsTheBallAndDecliningGoesToTheMenu()
     {
         World.start();
-        for (int run = 0; run < 2; run++)
-        {
-            World.play();
-            World.holdStill();
-            Play.wait(5);
-            World.light.localScale = new Vector3(0.5f, 0.5f);
-            Play.wait(1.1f);
-            Assert.True(World.menu.videoRewardView.gameObject.activeSelf);
-            Assert.False(World.menu.gamePanel.activeSelf);
-            if (run == 1) break;
-            Play.run("click video");
-            Assert.False(World.menu.videoRewardView.gameObject.activeSelf);
-            Assert.True(World.menu.gamePanel.activeSelf);
-            Play.wait(0.75f);
-            Assert.Equal(2f, World.light.localScale.x, 0.01f);
-            Play.wait(1);
-            Assert.Equal("6", World.game.timeLabel.text);
-            World.light.localScale = new Vector3(0.5f, 0.5f);
-            Play.wait(1.1f);
-            Assert.True(World.menu.menuPanel.activeSelf);
-        }
+        World.play();
+        World.loseAfter(5);
+        Assert.False(World.menu.gamePanel.activeSelf);
+        Play.run("click video");
+        Assert.False(World.menu.videoRewardView.gameObject.activeSelf);
+        Assert.True(World.menu.gamePanel.activeSelf);
+        Play.wait(0.75f);
+        Assert.Equal(2f, World.light.localScale.x, 0.01f);
+        var printed = World.output(() => World.loseAfter(1));
+        Assert.Contains("time=6", printed);
+        Assert.Contains("showVideoAd=True", printed);
+        Assert.True(World.menu.menuPanel.activeSelf);
+
+        World.play();
+        World.loseAfter(5);
+        Assert.True(World.menu.videoRewardView.gameObject.activeSelf);
         Play.run("click close");
         Assert.True(World.menu.menuPanel.activeSelf);
         Assert.False(World.menu.videoRewardView.gameObject.activeSelf);

@@ -58,10 +58,7 @@ public class RuleTests
     {
         World.start();
         World.play();
-        World.holdStill();
-        Play.wait(4.5f);
-        World.light.localScale = new Vector3(0.5f, 0.5f);
-        Play.wait(1.1f);
+        World.loseAfter(4.5f);
         Assert.True(World.menu.menuPanel.activeSelf);
         Assert.False(World.menu.videoRewardView.gameObject.activeSelf);
     }

@@ -65,6 +65,15 @@ static class World
         game.GetComponent<SwipeManager>().setCurrentSwipe(new Vector2(0, 0));
     }
 
+    /// <summary>Holds the ball still for a run of the given length, then lets the light fall to 0.5 and the death animation end.</summary>
+    public static void loseAfter(float seconds)
+    {
+        holdStill();
+        Play.wait(seconds);
+        light.localScale = new Vector3(0.5f, 0.5f);
+        Play.wait(1.1f);
+    }
+
     /// <summary>Lets the light reach every queued object for one frame, then sets it to scale (at most 2).</summary>
     public static void reveal(float scale)
     {

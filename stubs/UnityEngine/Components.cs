@@ -64,7 +64,7 @@ namespace UnityEngine
         /// <summary>The first enabled camera on an active object.</summary>
         public static Camera main
         {
-            get { return Engine.components.OfType<Camera>().FirstOrDefault(c => c.isEnabled && c.gameObject.scene != null && c.gameObject.activeInHierarchy); }
+            get { return Engine.components.OfType<Camera>().FirstOrDefault(Engine.isLive); }
         }
 
         /// <summary>Orthographic: the screen's centre is the camera's position, its height twice the size.</summary>

@@ -72,7 +72,7 @@ namespace UnityEngine.EventSystems
     {
         public static EventSystem current
         {
-            get { return Engine.components.OfType<EventSystem>().FirstOrDefault(e => e.isEnabled && e.gameObject.scene != null && e.gameObject.activeInHierarchy); }
+            get { return Engine.components.OfType<EventSystem>().FirstOrDefault(Engine.isLive); }
         }
 
         public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
