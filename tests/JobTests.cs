@@ -255,7 +255,7 @@ public class JobTests
         Assert.False(User.noAds);
         Assert.True(Appodeal.bannerOnView);
         UnityPurchasing.answerPaid = true;
-        Assert.Contains("analytics buyPurchase: productId=com.evtatix.darkaround.noads", World.output(() => Play.run("click noAds")));
+        Assert.Contains("analytics buyPurchase: productId=" + ShopManager.nonConsumableIds[NonConsumablePurchase.noAds], World.output(() => Play.run("click noAds")));
         Assert.True(User.noAds);
         Assert.False(Appodeal.bannerOnView);
         Assert.False(World.menu.noAdsButton.enabled);
