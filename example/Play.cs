@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using System.Linq;
+using AppodealAds.Unity.Api;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -79,13 +80,20 @@ public static class Play
     {
         var menu = Scenes.menu;
         var game = menu.gameManager;
+        var music = SoundManager.SharedManager.MusicAudioSources[0];
+        var skins = Scenes.skins != null && Scenes.skins.gameObject.activeInHierarchy ? Scenes.skins : null;
+        var cells = skins == null ? new SkinCell[0] : skins.collectionView.GetComponentsInChildren<SkinCell>();
         var views = new[] {
-            ("menu", menu.menuPanel.activeInHierarchy), ("game", menu.gamePanel.activeInHierarchy),
-            ("settings", menu.settingsAnimator.GetBool("showSettings")), ("tutorial", menu.tutorialAnimator.GetBool("showSettings")),
-            ("video offer", menu.videoRewardView.gameObject.activeInHierarchy), ("new skin", menu.newSkinView.activeInHierarchy)
-        }.Where(v => v.Item2).Select(v => v.Item1);
+            ("menu", menu.menuPanel), ("game", menu.gamePanel), ("settings", menu.settingsAnimator.gameObject),
+            ("tutorial", menu.tutorialAnimator.gameObject), ("video offer", menu.videoRewardView.gameObject), ("new skin", menu.newSkinView),
+            ("sound on", menu.enableSoundButton.gameObject), ("sound off", menu.disableSoundButton.gameObject)
+        }.Where(v => v.Item2.activeInHierarchy).Select(v => v.Item1)
+            .Concat(cells.Select((c, i) => "cell " + (i + 1) + (c.price.gameObject.activeSelf ? " price " + c.price.text : " bought") + (c.selected.activeSelf ? " selected" : "")))
+            .Concat(new[] { ("short of money", skins != null && skins.littleMoneyAnimation.isPlaying), ("banner", Appodeal.bannerOnView), (music.mute ? "music muted" : "music", music.isPlaying) }
+                .Where(v => v.Item2).Select(v => v.Item1));
         var texts = SceneManager.GetActiveScene().GetRootGameObjects()
             .SelectMany(o => o.GetComponentsInChildren<Text>())
+            .Where(t => t.name != "Price")
             .Select(t => t.name + "=\"" + t.text + "\"");
         var live = game.containerObjects.GetComponentsInChildren<ActivatedObjectInsideMask>();
         return string.Format(CultureInfo.InvariantCulture, "[{0}] views: {1} | {2} | ball {3} {4} light {5:F2} | fruit {6} enemies {7} walls {8}",

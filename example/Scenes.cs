@@ -156,6 +156,7 @@ public static class Scenes
 
         var settings = child("Settings", canvas);
         menu.settingsAnimator = settings.AddComponent<Animator>();
+        menu.settingsAnimator.keepActiveWhile("showSettings");
         button("closeSettings", settings, menu, "closeSettingsClick", 100, 1820);
         menu.enableSoundButton = button("sound", settings, menu, "soundClick", 540, 1600);
         menu.disableSoundButton = button("sound", settings, menu, "soundClick", 540, 1600);
@@ -165,6 +166,7 @@ public static class Scenes
 
         var tutorial = child("Tutorial", canvas);
         menu.tutorialAnimator = tutorial.AddComponent<Animator>();
+        menu.tutorialAnimator.keepActiveWhile("showSettings");
         text("TutorialText", tutorial, "tutorial");
         button("okTutorial", tutorial, menu, "okTutorialClick", 540, 300, "ok");
 
@@ -192,6 +194,7 @@ public static class Scenes
         text("Title", canvas, "skins");
         skins.collectionView = child("Collection", canvas);
         skins.littleMoneyAnimation = child("LittleMoney", canvas).AddComponent<Animation>();
+        skins.littleMoneyAnimation.clip = new AnimationClip { name = "littleMoney", length = 0.5f };
         button("back", canvas, skins, "backClick", 100, 1820, "back");
 
         var cell = Host.prefab("Cell");

@@ -21,6 +21,7 @@ public class JobTests
         Assert.Equal("Ball_1", menu.currentSkinImage.sprite.name);
         Assert.True(menu.tutorialAnimator.GetBool("showSettings"));
         Assert.True(Appodeal.bannerOnView);
+        Assert.StartsWith("[Game] views: menu, tutorial, banner, music |", Play.status());
         Assert.True(Social.localUser.authenticated);
         var start = World.ball;
         Play.wait(1);
@@ -56,11 +57,10 @@ public class JobTests
         Assert.Equal(new Vector2(1, 0), swipes.CurrentSwipe);
         Play.run("swipe 0 -20");
         Assert.Equal(new Vector2(0, -1), swipes.CurrentSwipe);
-        Host.touch(TouchPhase.Began, new Vector2(980, 1820));
-        Host.frame();
-        Host.touch(TouchPhase.Ended, new Vector2(1000, 1800));
-        Host.frame();
-        Assert.Equal(new Vector2(0, -1), swipes.CurrentSwipe);
+        Play.run("swipe 0 200");
+        Assert.Equal(new Vector2(0, 1), swipes.CurrentSwipe);
+        Play.run("swipe 440 860");
+        Assert.Equal(new Vector2(0, 1), swipes.CurrentSwipe);
         for (int i = 0; i < 25; i++) Play.run(i % 2 == 0 ? "swipe 100 0" : "swipe 0 100");
         Assert.Equal(21, World.game.tracks[0].positionCount);
     }
@@ -224,6 +224,8 @@ public class JobTests
     public void theSoundSwitchIsSavedMutesMusicAndSilencesEffects()
     {
         World.start();
+        Assert.Equal("no button sound on view", Play.run("click sound"));
+        Play.run("click settings");
         Play.run("click sound");
         Assert.False(User.enableSound);
         Assert.True(SoundManager.SharedManager.MusicAudioSources[0].mute);
@@ -241,6 +243,8 @@ public class JobTests
         World.start();
         Play.run("click okTutorial");
         Assert.False(World.menu.tutorialAnimator.GetBool("showSettings"));
+        Assert.Equal("no button okTutorial on view", Play.run("click okTutorial"));
+        Play.run("click settings");
         Play.run("click help");
         Assert.True(World.menu.tutorialAnimator.GetBool("showSettings"));
         World.restart();
@@ -251,6 +255,7 @@ public class JobTests
     public void noAdsIsBoughtOnlyWhenTheStoreAnswersPaid()
     {
         World.start();
+        Play.run("click settings");
         Assert.DoesNotContain("buyPurchase", World.output(() => Play.run("click noAds")));
         Assert.False(User.noAds);
         Assert.True(Appodeal.bannerOnView);
@@ -265,6 +270,7 @@ public class JobTests
     public void restoringReadsOwnershipBackFromTheStore()
     {
         World.start();
+        Play.run("click settings");
         Play.run("click restorePurchases");
         Assert.False(User.noAds);
         UnityPurchasing.answerPaid = true;
@@ -348,6 +354,7 @@ public class JobTests
         Assert.False(Appodeal.interstitialOnView);
         Assert.False(SoundManager.SharedManager.Muted);
 
+        Play.run("click settings");
         Play.run("click sound");
         AdManager.SharedManager.showInterstitial();
         Host.frame();
@@ -363,6 +370,7 @@ public class JobTests
     {
         World.start();
         Play.run("click okTutorial");
+        Play.run("click settings");
         Play.run("click sound");
         UnityPurchasing.answerPaid = true;
         Play.run("click noAds");

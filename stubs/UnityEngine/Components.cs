@@ -1,7 +1,8 @@
 // Stand-in for the Unity engine's built-in components that the scripts use: sprites and their
 // renderers and masks (bounds from the sprite's size, the scale and the position), 2D colliders,
-// the camera, the animator (bools, and a clip event that the host ties to a bool), legacy
-// animation, audio sources (playing until the clip's length has passed) and line renderers.
+// the camera, the animator (bools, a clip event that the host ties to a bool, and an object that
+// the host keeps active only while a bool is true), legacy animation and audio sources (each
+// playing until its clip's length has passed) and line renderers.
 // Nothing is drawn or heard.
 using System;
 using System.Collections.Generic;
@@ -81,6 +82,7 @@ namespace UnityEngine
         readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
         readonly Dictionary<string, (float length, string function)> clipEvents = new Dictionary<string, (float, string)>();
         readonly Dictionary<string, float> clipEnds = new Dictionary<string, float>();
+        string activeWhile;
 
         public bool GetBool(string name) { return bools.TryGetValue(name, out var value) && value; }
 
@@ -89,10 +91,18 @@ namespace UnityEngine
             if (value && !GetBool(name) && clipEvents.TryGetValue(name, out var clip)) clipEnds[name] = Time.time + clip.length;
             if (!value) clipEnds.Remove(name);
             bools[name] = value;
+            if (name == activeWhile) gameObject.SetActive(value);
         }
 
         /// <summary>The host's hook: the clip that the bool starts lasts length seconds and then calls function.</summary>
         public void addClipEvent(string boolName, float length, string function) { clipEvents[boolName] = (length, function); }
+
+        /// <summary>The host's hook: the object is active only while the bool is true, as when its clip takes it off the screen.</summary>
+        public void keepActiveWhile(string boolName)
+        {
+            activeWhile = boolName;
+            gameObject.SetActive(GetBool(boolName));
+        }
 
         internal void step()
         {
@@ -105,11 +115,25 @@ namespace UnityEngine
         }
     }
 
+    public class AnimationClip : Object
+    {
+        /// <summary>Set by the host, as the clip's keys set it in the engine.</summary>
+        public float length { get; set; }
+    }
+
     public class Animation : Behaviour
     {
-        public bool isPlaying { get; private set; }
+        float startedAt;
+        bool played;
 
-        public void Play() { isPlaying = true; }
+        public AnimationClip clip { get; set; }
+        public bool isPlaying { get { return played && clip != null && Time.time < startedAt + clip.length; } }
+
+        public void Play()
+        {
+            played = true;
+            startedAt = Time.time;
+        }
     }
 
     public class AudioClip : Object
