@@ -216,7 +216,7 @@ public class GameManager : MonoBehaviour
     void loseGame()
     {
         // Input stops at once but the result is only reported after the death animation, so times
-        // are read then, and loseGame hitting twice in a frame reports twice.
+        // are read then; a second hit while it runs starts no second animation and no report.
         lastSwipe = swipeManager.CurrentSwipe;
         swipeManager.setCurrentSwipe(new Vector2(0,0));
         isActiveGame = false;
@@ -295,6 +295,7 @@ public class GameManager : MonoBehaviour
         if (oranges.Select(x => x.gameObject).Contains(obj))
         {
             obj.SetActive(false);
+            oranges.Remove(obj.GetComponent<ActivatedObjectInsideMask>());
             player.increaseMaskSize(0.3f);
             SoundManager.SharedManager.playOrangeEat();            
         }

@@ -16,6 +16,7 @@ public class LocalizableText : MonoBehaviour {
 		if (!string.IsNullOrEmpty (key)) {
 			textKey = key;
 		}
+		key = textKey;
 		string text = LocalizationManager.SharedManager.getLocalizeStringByKey (textKey);
 		if (isUppercased) {
 			text = text.ToUpper ();

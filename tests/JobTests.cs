@@ -79,6 +79,10 @@ public class JobTests
         Assert.False(fruit.gameObject.activeSelf);
         Assert.Equal(1.8f, World.light.localScale.x, 0.01f);
         Assert.True(SoundManager.SharedManager.SoundAudioSources[1].isPlaying);
+        var eatenAt = fruit.transform.position;
+        Play.wait(2);
+        World.reveal(2);
+        Assert.DoesNotContain(World.live("Fruit"), o => o.transform.position.Equals(eatenAt));
     }
 
     [Fact]
@@ -331,8 +335,17 @@ public class JobTests
             var play = World.menu.menuPanel.GetComponentsInChildren<UnityEngine.UI.Text>().First(t => t.name == "playLabel");
             Assert.Equal("Рекорд 0", World.menu.bestTitle.text);
             Assert.Equal("Играть", play.text);
+            var prefixed = new GameObject("prefixed");
+            prefixed.SetActive(false);
+            prefixed.transform.parent = World.menu.menuPanel.transform;
+            prefixed.AddComponent<UnityEngine.UI.Text>().text = "play";
+            prefixed.AddComponent<LocalizableText>().prefix = "> ";
+            prefixed.SetActive(true);
+            Host.frame();
+            Assert.Equal("> Играть", prefixed.GetComponent<UnityEngine.UI.Text>().text);
             LocalizationManager.SharedManager.changeLangTo("en");
             Assert.Equal("Play", play.text);
+            Assert.Equal("> Play", prefixed.GetComponent<UnityEngine.UI.Text>().text);
             Assert.Equal("no_such_key", LocalizationManager.SharedManager.getLocalizeStringByKey("no_such_key"));
             World.restart();
             Assert.Equal("Best 0", World.menu.bestTitle.text);

@@ -10,7 +10,9 @@ using Xunit;
 /// <summary>Starts the game as a new process would, through the example's own builders and commands.</summary>
 static class World
 {
-    static World()
+    /// <summary>Runs as the tests load, before any test sets LANG itself.</summary>
+    [System.Runtime.CompilerServices.ModuleInitializer]
+    internal static void englishByDefault()
     {
         Environment.SetEnvironmentVariable("LANG", "en_US.UTF-8");
     }
