@@ -48,21 +48,21 @@ public class GameField : MonoBehaviour
     /// </summary>
     public void changePositionPlayer(Vector3 pos)
     {
-        Vector2 currenField = new Vector2(-1,-1);
+        Vector2 currentField = new Vector2(-1,-1);
         for (int r = 0; r < 3; r++)
         {
             for (int c = 0; c < 3; c++)
             {
                 if (rects[r][c].Contains(pos))
                 {
-                    currenField.x = r;
-                    currenField.y = c;
+                    currentField.x = r;
+                    currentField.y = c;
                 }
             }
         }
 
-        if (currenField.x >= 0 && currenField.y >= 0) {
-            centerFieldWithPosition(currenField);
+        if (currentField.x >= 0 && currentField.y >= 0) {
+            centerFieldWithPosition(currentField);
         }
     }
 
@@ -84,14 +84,13 @@ public class GameField : MonoBehaviour
             // When the player is in the top or bottom middle tile, the far row is moved one tile
             // height past that row. Example: for row 0, row 2 is placed above row 0. The row index
             // shift then makes the moved row index 0.
-            int nextCol = 2 - row;
+            int nextRow = 2 - row;
             float k = row > 1 ? -1 : 1;
-            int currentRow = row;
             for (int i = 0; i < 3; i++) {
-                Vector3 pos2 = fields[currentRow][i].transform.localPosition;
+                Vector3 pos2 = fields[row][i].transform.localPosition;
                 pos2.y += k * currentBgBounds.size.y;
-                fields[nextCol][i].transform.localPosition = pos2;
-                rects[nextCol][i] = fields[nextCol][i].spriteRenderer.bounds;
+                fields[nextRow][i].transform.localPosition = pos2;
+                rects[nextRow][i] = fields[nextRow][i].spriteRenderer.bounds;
             }
 
             if (row < 1) {
@@ -102,14 +101,13 @@ public class GameField : MonoBehaviour
         } else if (row == 1) {
             // The same wrap sideways: the far column is placed one tile width beyond the entered
             // column, and the columns are then re-indexed.
-            int nextRow = 2 - col;
+            int nextCol = 2 - col;
             float k = col > 1 ? 1 : -1;
-            int currentCol = col;
             for (int i = 0; i < 3; i++) {
-                Vector3 pos2 = fields[i][currentCol].transform.localPosition;
+                Vector3 pos2 = fields[i][col].transform.localPosition;
                 pos2.x += k * currentBgBounds.size.x;
-                fields[i][nextRow].transform.localPosition = pos2;
-                rects[i][nextRow] = fields[i][nextRow].spriteRenderer.bounds;
+                fields[i][nextCol].transform.localPosition = pos2;
+                rects[i][nextCol] = fields[i][nextCol].spriteRenderer.bounds;
             }
             if (col < 1) {
                 moveRightColLeft();
