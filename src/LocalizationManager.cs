@@ -102,9 +102,9 @@ public class LocalizationManager
 	}
 
 	string contentInsideQuotes (string str) {
-		string str1 = str.Substring(str.IndexOf("\"") + 1, str.LastIndexOf("\"") - (str.IndexOf("\"") + 1));
-		str1 = str1.Replace ("\\n", "\n");
-		return str1;
+		string content = str.Substring(str.IndexOf("\"") + 1, str.LastIndexOf("\"") - (str.IndexOf("\"") + 1));
+		content = content.Replace ("\\n", "\n");
+		return content;
 	}
 
 }

@@ -75,9 +75,9 @@ namespace GameUtils
         /// must already be loaded, and both scenes need a root object with a Camera or First
         /// throws.
         /// </summary>
-        public static void changeActiveSceneToSceneWithName(String name, bool disactiveElements = false, bool activeElements = true) {
+        public static void changeActiveSceneToSceneWithName(String name, bool deactivateElements = false, bool activeElements = true) {
             Scene currentScene = SceneManager.GetActiveScene();
-            deactivateScene(currentScene, disactiveElements);
+            deactivateScene(currentScene, deactivateElements);
             activateScene(SceneManager.GetSceneByName(name), activeElements);
         }
 
@@ -117,9 +117,9 @@ namespace GameUtils
             var sortLayer = SortingLayer.GetLayerValueFromID(sprite.sortingLayerID);
             return raycastResults.FindAll(obj => {
                 var layerValue = SortingLayer.GetLayerValueFromID(obj.sortingLayer);
-                var case1 = layerValue > sortLayer;
-                var case2 = layerValue == sortLayer && obj.sortingOrder > sprite.sortingOrder;
-                return case1 || case2;
+                var onHigherLayer = layerValue > sortLayer;
+                var higherOnSameLayer = layerValue == sortLayer && obj.sortingOrder > sprite.sortingOrder;
+                return onHigherLayer || higherOnSameLayer;
             }).Count > 0;
         }
 
@@ -127,9 +127,9 @@ namespace GameUtils
         /// When the flag is true, every root object of the scene is switched on. The scene camera
         /// is switched on in every case.
         /// </summary>
-        public static void activateScene(Scene scene, bool disactiveElements = false) {
+        public static void activateScene(Scene scene, bool activeElements = false) {
             SceneManager.SetActiveScene(scene);
-            if (disactiveElements) {
+            if (activeElements) {
                 foreach(GameObject obj in scene.GetRootGameObjects()) {
                     obj.SetActive(true);
                 }
@@ -143,10 +143,10 @@ namespace GameUtils
         /// The camera is switched off first; the other root objects are switched off only when the
         /// flag is true.
         /// </summary>
-        public static void deactivateScene(Scene scene, bool disactiveElements = false) {
+        public static void deactivateScene(Scene scene, bool deactivateElements = false) {
             var camera = scene.GetRootGameObjects().First(obj => obj.GetComponent<Camera>() != null);
             camera.SetActive(false);
-            if (disactiveElements) {
+            if (deactivateElements) {
                 foreach(GameObject obj in scene.GetRootGameObjects()) {
                     obj.SetActive(false);
                 }
