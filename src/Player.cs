@@ -121,7 +121,7 @@ public class Player : MonoBehaviour
         var currentSpeed = speed * (slowingWalls > 0 ? 0.5f : 1f);
 
         transform.Translate(direction * Time.deltaTime * currentSpeed);
-        cameraTransform.transform.Translate(direction * Time.deltaTime * currentSpeed);
+        cameraTransform.Translate(direction * Time.deltaTime * currentSpeed);
         backgroundTransform.Translate(direction * Time.deltaTime * currentSpeed);
         maskTransform.Translate(direction * Time.deltaTime * currentSpeed);
         shadowTransform.Translate(direction * Time.deltaTime * currentSpeed);

@@ -79,7 +79,7 @@ public class SwipeManager : MonoBehaviour
 			if (t.phase == TouchPhase.Ended)
 			{
 				secondPressPos = new Vector2 (t.position.x, t.position.y);
-				Vector2 swipeDirection = new Vector3 (
+				Vector2 swipeDirection = new Vector2 (
 					                            secondPressPos.x - firstPressPos.x, 
 					                            secondPressPos.y - firstPressPos.y);
 

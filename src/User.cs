@@ -3,7 +3,7 @@ using UnityEngine;
 public class User {
 	public static float countMoney {
 		get {
-			return (float)PlayerPrefs.GetFloat ("CountMoneyKey", 0f);
+			return PlayerPrefs.GetFloat ("CountMoneyKey", 0f);
 		}
 		set {
 			PlayerPrefs.SetFloat ("CountMoneyKey", value);
@@ -30,7 +30,7 @@ public class User {
 
 	public static int bestResult {
 		get {
-			return (int)PlayerPrefs.GetInt ("BestRecordsKey", 0);
+			return PlayerPrefs.GetInt ("BestRecordsKey", 0);
 		}
 
 		set {
