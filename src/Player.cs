@@ -145,21 +145,21 @@ public class Player : MonoBehaviour
             return;
         }
 
-        Vector3 pos = maskTransform.localScale;
-        pos.x += changeSize;
-        pos.y += changeSize;
-        if (pos.x > 2f || pos.y > 2f) {
-            pos.x = 2f;
-            pos.y = 2f;
+        Vector3 scale = maskTransform.localScale;
+        scale.x += changeSize;
+        scale.y += changeSize;
+        if (scale.x > 2f || scale.y > 2f) {
+            scale.x = 2f;
+            scale.y = 2f;
         }
 
-        if (pos.x < 0.5f || pos.y < 0.5f) {
-            pos.x = 0.5f;
-            pos.y = 0.5f;
+        if (scale.x < 0.5f || scale.y < 0.5f) {
+            scale.x = 0.5f;
+            scale.y = 0.5f;
         }
 
-        maskTransform.localScale = pos;
-        shadowTransform.localScale = pos;
+        maskTransform.localScale = scale;
+        shadowTransform.localScale = scale;
     }
 
     public void setup(Transform backgroundTransform, Transform maskTransform, Transform shadowTransform, Transform cameraTransform) {
@@ -185,8 +185,8 @@ public class Player : MonoBehaviour
     }
 
     /// <summary>
-    /// Not called from the shown code. It clears the death state and runs the stored completion,
-    /// then re-enables the collider and resets the animator flag.
+    /// Called by the death animation's clip event. It clears the death state and runs the stored
+    /// completion, then re-enables the collider and resets the animator flag.
     /// </summary>
     void deathAnimationEnd() {
         isRunningDeathAnimation = false;

@@ -26,10 +26,10 @@ public class PoolObjects : MonoBehaviour {
 		amountPool += count;
 
 		for(int i=before; i<amountPool; i++) {
-			GameObject prefab = Instantiate(prefabObject);
-			prefab.transform.parent = transform;
-			pooledObjects.Add (prefab);
-			prefab.SetActive (false);
+			GameObject obj = Instantiate(prefabObject);
+			obj.transform.parent = transform;
+			pooledObjects.Add (obj);
+			obj.SetActive (false);
 		}
 	}
 }

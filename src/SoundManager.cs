@@ -15,10 +15,10 @@ public class SoundManager : MonoBehaviour
 		{
 			if (sharedManager == null)
 			{
-				GameObject prefab = Instantiate(Resources.Load("Prefabs/SoundManager", typeof(GameObject))) as GameObject;
-				prefab.name = "SoundManager";
-				sharedManager = prefab.GetComponent<SoundManager> ();
-				DontDestroyOnLoad(prefab);
+				GameObject soundManagerObject = Instantiate(Resources.Load("Prefabs/SoundManager", typeof(GameObject))) as GameObject;
+				soundManagerObject.name = "SoundManager";
+				sharedManager = soundManagerObject.GetComponent<SoundManager> ();
+				DontDestroyOnLoad(soundManagerObject);
 			}
 			return sharedManager;
 		}
