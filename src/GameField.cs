@@ -260,7 +260,7 @@ public class GameField : MonoBehaviour
 
                 float k = c == 1 ? 0.0f : (c < 1 ? -1.0f : 1.0f);
                 float m = r == 1 ? 0.0f : (r < 1 ? 1.0f : -1.0f);
-                var pos2 = new Vector3(0, 0, 0);
+                var pos2 = Vector3.zero;
                 pos2.x += fields[r][c].spriteRenderer.bounds.size.x * k;
                 pos2.y += fields[r][c].spriteRenderer.bounds.size.y * m;
                 fields[r][c].transform.localPosition = pos2;
@@ -406,7 +406,7 @@ public class GameField : MonoBehaviour
 
                 float k = c == 1 ? 0.0f : (c < 1 ? -1.0f : 1.0f);
                 float m = r == 1 ? 0.0f : (r < 1 ? 1.0f : -1.0f);
-                var pos = new Vector3(0, 0, 0);
+                var pos = Vector3.zero;
                 pos.x += fields[r][c].spriteRenderer.bounds.size.x * k;
                 pos.y += fields[r][c].spriteRenderer.bounds.size.y * m;
                 fields[r][c].transform.localPosition = pos;

@@ -90,7 +90,7 @@ public class GameManager : MonoBehaviour
         CancelInvoke("changeRandomPath");
         swipeManager.isActiveGame = true;
         // The run always starts heading upward.
-        swipeManager.setCurrentSwipe(new Vector2(0,1));
+        swipeManager.setCurrentSwipe(Vector2.up);
         
         // Called by hand to count the opening direction and record the first trail point.
         directionChanged();
@@ -103,7 +103,7 @@ public class GameManager : MonoBehaviour
     
     public void reset()
     {
-        swipeManager.setCurrentSwipe(new Vector2(0,0));
+        swipeManager.setCurrentSwipe(Vector2.zero);
         if (player != null)
         {
             player.transform.position = Vector3.zero;
@@ -159,7 +159,7 @@ public class GameManager : MonoBehaviour
         }
         // Saved so continueGame can resume in the same direction.
         lastSwipe = swipeManager.CurrentSwipe;
-        swipeManager.setCurrentSwipe(new Vector2(0,0));
+        swipeManager.setCurrentSwipe(Vector2.zero);
         isActiveGame = false;
         swipeManager.isActiveGame = false;
     }
@@ -218,7 +218,7 @@ public class GameManager : MonoBehaviour
         // Input stops at once but the result is only reported after the death animation, so times
         // are read then; a second hit while it runs starts no second animation and no report.
         lastSwipe = swipeManager.CurrentSwipe;
-        swipeManager.setCurrentSwipe(new Vector2(0,0));
+        swipeManager.setCurrentSwipe(Vector2.zero);
         isActiveGame = false;
         swipeManager.isActiveGame = false;
         player.playDeathAnimation(() => { 

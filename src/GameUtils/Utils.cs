@@ -37,7 +37,7 @@ namespace GameUtils
             {
                 return;
             }
-            obj.transform.localScale = new Vector3(1, 1, 1);
+            obj.transform.localScale = Vector3.one;
 
             var width = spriteRenderer.sprite.bounds.size.x;
             var height = spriteRenderer.sprite.bounds.size.y;
