@@ -9,9 +9,7 @@ public class AdManager : IRewardedVideoAdListener, IBannerAdListener, IInterstit
   System.Action<bool> lastCompleteAction;
   bool lastMuted;
   public AdManager() {
-    string appId = String.Empty;
-
-    appId = "YOUR_APPODEAL_APP_KEY";
+    string appId = "YOUR_APPODEAL_APP_KEY";
     Appodeal.disableWriteExternalStoragePermissionCheck();
     Appodeal.disableLocationPermissionCheck();
     Appodeal.setTabletBanners(false);

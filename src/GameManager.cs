@@ -204,12 +204,12 @@ public class GameManager : MonoBehaviour
     {
         // The current position is prepended to a copy so the stored turn points are not changed
         // every frame.
-        var temp = lastTrackPositions.ToList();
-        temp.Insert(0, player.transform.position);
+        var trackPositions = lastTrackPositions.ToList();
+        trackPositions.Insert(0, player.transform.position);
         foreach (var line in tracks)
         {
-            line.positionCount = temp.Count;
-            line.SetPositions(temp.ToArray());    
+            line.positionCount = trackPositions.Count;
+            line.SetPositions(trackPositions.ToArray());    
         }
     }
     
